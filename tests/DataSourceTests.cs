@@ -4,7 +4,6 @@ using System;
 using System.Configuration;
 using System.Linq;
 using System.Threading.Tasks;
-using Manager.Model.SqlTables;
 using MySqlConnector;
 using Xunit;
 
