@@ -102,6 +102,12 @@ namespace Manager.Model
         private List<User> GetUsersByIds(List<int> pIds)
         {
             pIds = pIds.Distinct().ToList();
+            // With no ids the query would have no condition and load every user.
+            if (pIds.Count == 0)
+            {
+                return new List<User>();
+            }
+
             using (var q = _sql.OpenQuery(typeof(User)))
             {
                 foreach (var p in pIds)

@@ -106,6 +106,7 @@ namespace Manager.Model.Tests
             Assert.Equal(new[] { "Сидоров Олег Иванович", "А123ВС161 КамАЗ", "РО1234" }, rows.Select(x => x.Column3));
             Assert.Equal(new[] { "ivan\npetr\n", "petr\n", "" }, rows.Select(x => x.Column4));
             Assert.Equal(rows.Count, await source.GetActivCheckCount());
+            Assert.Empty(source.GetUsersForTrailers(new[] { 1 }.ToList()));
         }
 
         [Fact]
