@@ -17,7 +17,7 @@ namespace Manager.Model
     public class DataSource : IDataSource
     {
         private readonly MySql _sql;
-        private readonly List<Cultures> _cultureses;
+        private readonly List<Cultures> _cultures;
 
         public DataSource()
         {
@@ -28,7 +28,7 @@ namespace Manager.Model
             _sql = new MySql(connectionString);
             // Cultures are read once per instance and cached. Later changes to that table are not
             // seen until a new DataSource is created.
-            _cultureses = _sql.Select<Cultures>();
+            _cultures = _sql.Select<Cultures>();
         }
 
         public List<TableModel> GetTasks()
@@ -189,7 +189,7 @@ namespace Manager.Model
                     column2.Append("\n");
                     column2.Append(pls.FirstOrDefault(x => x.Id == request.PlaceUnload)?.Name);
                     column2.Append("\n");
-                    column2.Append(_cultureses.FirstOrDefault(x => x.Id == request.CultureId)?.Name);
+                    column2.Append(_cultures.FirstOrDefault(x => x.Id == request.CultureId)?.Name);
                     item.Column2 = column2.ToString();
 
                     var column3 = new StringBuilder();
@@ -228,7 +228,7 @@ namespace Manager.Model
                     column2.Append("\n");
                     column2.Append(pls.FirstOrDefault(x => x.Id == request.PlaceUnload)?.Name);
                     column2.Append("\n");
-                    column2.Append(_cultureses.FirstOrDefault(x => x.Id == request.CultureId)?.Name);
+                    column2.Append(_cultures.FirstOrDefault(x => x.Id == request.CultureId)?.Name);
                     item.Column2 = column2.ToString();
                     
                     var column3 = new StringBuilder();
