@@ -487,8 +487,8 @@ namespace Manager.Model
             {
                 return result;
             }
-            var dreversIds = list.Select(x => x.Id).ToList();
-            var users = GetUsersForDrivers(dreversIds);
+            var driversIds = list.Select(x => x.Id).ToList();
+            var users = GetUsersForDrivers(driversIds);
             foreach (var driver in list)
             {
                 result.Add(new TableModel
