@@ -296,14 +296,14 @@ namespace Manager.Model
         {
             return Task.Run(() =>
             {
-                var emptyList = new List<TableModel>();
+                var result = new List<TableModel>();
                 using (var q = _sql.OpenQuery(typeof(AccreditationDriver)))
                 {
                     q.And("Confirm = 'false'");
                     q.And("IsDeleted = 'false'");
                     q.And("IsWait = 'false'");
                     var list = _sql.Select<AccreditationDriver>(q);
-                    emptyList.AddRange(SelectDrivers(list));
+                    result.AddRange(SelectDrivers(list));
                 }
 
                 using (var q2 = _sql.OpenQuery(typeof(AccreditationTruck)))
@@ -312,7 +312,7 @@ namespace Manager.Model
                     q2.And("IsDeleted = 'false'");
                     q2.And("IsWait = 'false'");
                     var list = _sql.Select<AccreditationTruck>(q2);
-                    emptyList.AddRange(SelectTrucks(list));
+                    result.AddRange(SelectTrucks(list));
                 }
 
                 using (var q3 = _sql.OpenQuery(typeof(AccreditationTrailer)))
@@ -321,10 +321,10 @@ namespace Manager.Model
                     q3.And("IsDeleted = 'false'");
                     q3.And("IsWait = 'false'");
                     var list = _sql.Select<AccreditationTrailer>(q3);
-                    emptyList.AddRange(SelectTrailers(list));
+                    result.AddRange(SelectTrailers(list));
                 }
 
-                return emptyList;
+                return result;
             });
         }
 
