@@ -155,16 +155,16 @@ namespace Manager.Model
                 // Load and unload ids go into one list so a single query covers both.
                 // GetPlacesByIds removes duplicates, so a place used by several requests is
                 // queried once.
-                var places = requests.Select(x => x.PlaceLoad).ToList();
-                places.AddRange(requests.Select(x => x.PlaceUnload).ToList());
+                var placeIds = requests.Select(x => x.PlaceLoad).ToList();
+                placeIds.AddRange(requests.Select(x => x.PlaceUnload));
 
-                var pls = GetPlacesByIds(places);
+                var places = GetPlacesByIds(placeIds);
                 
                 var userIds = requests.Select(x => x.DispatcherId).ToList();
                 var users = GetUsersByIds(userIds);
                 // Company ids come from the dispatchers that were found, so a request whose
                 // dispatcher is missing adds no company id.
-                var company = GetCompanyByIds(users.Select(x => x.CompanyId).ToList());
+                var companies = GetCompanyByIds(users.Select(x => x.CompanyId).ToList());
 
                 foreach (var request in requests.Where(x => x.Status == 0))
                 {
@@ -185,9 +185,9 @@ namespace Manager.Model
                     // A place, culture or company that is not found gives a null name.
                     // StringBuilder appends nothing for null, so that line is blank but the
                     // newline separators stay.
-                    column2.Append(pls.FirstOrDefault(x => x.Id == request.PlaceLoad)?.Name);
+                    column2.Append(places.FirstOrDefault(x => x.Id == request.PlaceLoad)?.Name);
                     column2.Append("\n");
-                    column2.Append(pls.FirstOrDefault(x => x.Id == request.PlaceUnload)?.Name);
+                    column2.Append(places.FirstOrDefault(x => x.Id == request.PlaceUnload)?.Name);
                     column2.Append("\n");
                     column2.Append(_cultures.FirstOrDefault(x => x.Id == request.CultureId)?.Name);
                     item.Column2 = column2.ToString();
@@ -200,7 +200,7 @@ namespace Manager.Model
                     {
                         column3.Append(user.FullName);
                         column3.Append("\n");
-                        column3.Append(company.FirstOrDefault(x => x.Id == user.CompanyId)?.Name);
+                        column3.Append(companies.FirstOrDefault(x => x.Id == user.CompanyId)?.Name);
                     }
 
                     item.Column3 = column3.ToString();
@@ -224,9 +224,9 @@ namespace Manager.Model
                     item.Column1 = column1.ToString();
                     
                     var column2 = new StringBuilder();
-                    column2.Append(pls.FirstOrDefault(x => x.Id == request.PlaceLoad)?.Name);
+                    column2.Append(places.FirstOrDefault(x => x.Id == request.PlaceLoad)?.Name);
                     column2.Append("\n");
-                    column2.Append(pls.FirstOrDefault(x => x.Id == request.PlaceUnload)?.Name);
+                    column2.Append(places.FirstOrDefault(x => x.Id == request.PlaceUnload)?.Name);
                     column2.Append("\n");
                     column2.Append(_cultures.FirstOrDefault(x => x.Id == request.CultureId)?.Name);
                     item.Column2 = column2.ToString();
@@ -237,7 +237,7 @@ namespace Manager.Model
                     {
                         column3.Append(user.FullName);
                         column3.Append("\n");
-                        column3.Append(company.FirstOrDefault(x => x.Id == user.CompanyId)?.Name);
+                        column3.Append(companies.FirstOrDefault(x => x.Id == user.CompanyId)?.Name);
                     }
                     item.Column3 = column3.ToString();
                     
